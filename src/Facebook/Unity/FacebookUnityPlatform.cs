@@ -1,0 +1,6 @@
+namespace Facebook.Unity {
+	/// <summary>
+	/// Unknown comes first, so an unset value reads as Unknown.
+	/// </summary>
+	public enum FacebookUnityPlatform { Unknown, Android, IOS, WebGL, WebPlayer };
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class ObstacleListScript : MonoBehaviour
+{
+    public GameObject[] obj;
+
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}
