@@ -1,6 +1,5 @@
 using Facebook.Unity;
 using LitJson;
-using NetworkLib;
 using System;
 using System.Collections;
 using System.Collections.Generic;

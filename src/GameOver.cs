@@ -1,5 +1,4 @@
 using LitJson;
-using NetworkLib;
 using System;
 using System.Text;
 using TapjoyUnity;
