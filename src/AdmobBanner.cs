@@ -54,8 +54,6 @@ public class AdmobBanner : MonoBehaviour
 	{
 		Debug.Log("AdmobBanner.Show");
 		
-		// isShow is never cleared in this class, so after the first Show later calls do nothing,
-		// even after a reload.
 		if (adView != null && !isShow)
 		{
 			Debug.Log("AdmobBanner.Show Show");
@@ -86,6 +84,8 @@ public class AdmobBanner : MonoBehaviour
 		{
 			adRequest = null;
 		}
+
+		isShow = false;
 	}
 
 	//Notice

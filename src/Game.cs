@@ -438,6 +438,9 @@ public class Game : MonoBehaviour
         {
             return;
         }
+
+        MakeOverlay();
+        IapControl.RestoreDog(CallbackIapRestoreDog, CallbackIapRestoreDogEnd);
     }
 
     /// <summary>

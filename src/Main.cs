@@ -114,16 +114,19 @@ public class Main : MonoBehaviour {
 	private void CallbackPromotion( JsonData item ) {
 		RemoveOverlay();
 
-		// A reply missing any of the three keys leaves neither a promotion nor a banner.
+		// A reply missing any of the three keys shows the banner instead of a promotion.
 		if( item.Keys.Contains("URLLINK") == false ) {
+			CreateAds();
 			return;
 		}
 
 		if( item.Keys.Contains("IMAGELINK") == false ) {
+			CreateAds();
 			return;
 		}
 
 		if( item.Keys.Contains("CLICKGAMEID") == false ) {
+			CreateAds();
 			return;
 		}
 
