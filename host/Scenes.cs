@@ -139,7 +139,7 @@ public static class Scenes
     {
         return Engine.AddAsset(path, () =>
         {
-            GameObject o = Obj("Obstacle", null, true, "obstacle");
+            GameObject o = Obj(path.Substring(path.LastIndexOf('/') + 1), null, true, "obstacle");
             o.AddComponent<Collider2D>();
             o.AddComponent<DestroyObjectByCamera>();
             GameObject check = Obj("score_check", o.transform, true, "score");
