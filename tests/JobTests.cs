@@ -222,6 +222,10 @@ public class JobTests : GameTest
         cont = game.ContinueUIObj.GetComponent<ContinueUI>();
         Assert.True(cont.moveShop.activeSelf);
         Assert.False(cont.continueButton.interactable);
+        game.MakeBuyPoint();
+        Engine.Run(2);
+        Assert.Equal("10", cont.numberText.text);
+        Tap("OnClickClose");
         Engine.Run(12);
         Assert.True(game.GameOverUI.activeSelf);
         Assert.False(DataControl.IsContinue);

@@ -262,6 +262,13 @@ public class RuleTests : GameTest
         Assert.Empty(drawn.Intersect(new[] { 0, 2, 3, 4 }));
         Assert.False(getDog.NewImage.activeSelf);
         Assert.True(DataControl.IsMaxUsableChar() == false && drawn.Count == 12);
+        GameOver over = game.GameOverUI.GetComponent<GameOver>();
+        DataControl.Point = 200;
+        game.UpdateUIGameOver();
+        Assert.True(over.pickNewDog.activeSelf && !over.tapjoy.activeSelf);
+        DataControl.Point = 0;
+        game.UpdateUIGameOver();
+        Assert.True(over.tapjoy.activeSelf && !over.pickNewDog.activeSelf);
     }
 
     [Fact]
