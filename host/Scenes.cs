@@ -283,7 +283,7 @@ public static class Scenes
         best.Score_Arrow = Obj("Score_Arrow", best.transform, false);
 
         game.ServiceUI = Obj("ServiceUI", uiTr, false);
-        Obj("Option", uiTr, false).AddComponent<Option>();
+        Add<OptionButton>("OptionButton", uiTr).popup = Engine.AddAsset("Game/Option", () => { GameObject o = Obj("Option"); o.AddComponent<Option>(); Label("optionText", o.transform, "OPTION"); return o; });
         Obj("HeightUI", uiTr).AddComponent<ChangeUIHeight>();
         game.androidRecommend = "com.example.runningdog";
         game.iosRecommend = "000000000";
@@ -341,4 +341,12 @@ public static class Scenes
         friends.Slot = row;
         friends.FriendsTransform = Obj("Content", friends.transform).transform;
     }
+}
+
+/// <summary>The Game scene's option button, as its scene wires it: each click opens the Option popup
+/// anew from its prefab, since closing the popup destroys it.</summary>
+public class OptionButton : MonoBehaviour
+{
+    public GameObject popup;
+    public void OnClickOption() { Instantiate(popup).transform.SetParent(transform.parent, false); }
 }

@@ -489,18 +489,16 @@ public class JobTests : GameTest
     [Fact]
     public void Job20_OptionPausesResumesAndGoesToTheLobby()
     {
-        Game game = Play();
-        GameObject option = game.ui.transform.FindChild("Option").gameObject;
-        option.SetActive(true);
+        Play();
+        Tap("OnClickOption");
         Engine.Frame();
         Assert.Equal(0, Time.timeScale);
         Tap("OnClickCloseButton");
         Assert.Equal(1, Time.timeScale);
         Engine.Frame();
-        Assert.False(option);
+        Assert.Null(Find<Option>());
 
-        Load("Game");
-        Find<Game>().ui.transform.FindChild("Option").gameObject.SetActive(true);
+        Tap("OnClickOption");
         Engine.Frame();
         Tap("OnClickLobbyButton");
         Engine.Run(1);

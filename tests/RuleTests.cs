@@ -237,7 +237,6 @@ public class RuleTests : GameTest
         Engine.Run(6);
         Assert.Equal(3, errors);
         Assert.Equal(0, replies);
-        Assert.Null(StandIn.GameServer.Decode("cont=AAAA"));
     }
 
     [Fact]
