@@ -123,17 +123,12 @@ public class AdControl : MonoBehaviour
 	public static void ShowNative(Transform parent, Vector3 position)
 	{
 		CloseNative();
-		Inst.nativeAd = PrefabControl.MakeNativeAd(parent);
-		Inst.nativeAd.transform.localPosition = position;
+		Inst.nativeAd = MakeNativeAd(parent, position);
 	}
 
 	public static void CloseNative()
 	{
-		if (Inst.nativeAd != null)
-		{
-			PrefabControl.RemoveObject(Inst.nativeAd);
-			Inst.nativeAd = null;
-		}
+		RemoveNativeAd(ref Inst.nativeAd);
 	}
 
 	public static bool IsUseNativeByGameOver()
@@ -144,16 +139,27 @@ public class AdControl : MonoBehaviour
 	public static void ShowNativeByGameOver(Transform parent, Vector3 position)
 	{
 		CloseNativeByGameOver();
-		Inst.nativeAdByGameOver = PrefabControl.MakeNativeAd(parent);
-		Inst.nativeAdByGameOver.transform.localPosition = position;
+		Inst.nativeAdByGameOver = MakeNativeAd(parent, position);
 	}
 
 	public static void CloseNativeByGameOver()
 	{
-		if (Inst.nativeAdByGameOver != null)
+		RemoveNativeAd(ref Inst.nativeAdByGameOver);
+	}
+
+	private static GameObject MakeNativeAd(Transform parent, Vector3 position)
+	{
+		GameObject go = PrefabControl.MakeNativeAd(parent);
+		go.transform.localPosition = position;
+		return go;
+	}
+
+	private static void RemoveNativeAd(ref GameObject go)
+	{
+		if (go != null)
 		{
-			PrefabControl.RemoveObject(Inst.nativeAdByGameOver);
-			Inst.nativeAdByGameOver = null;
+			PrefabControl.RemoveObject(go);
+			go = null;
 		}
 	}
 
