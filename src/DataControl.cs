@@ -382,10 +382,9 @@ public class DataControl : MonoBehaviour
 	private static void Recv_Facebook_Info(JsonData item)
 	{
 		Inst.m_iFacebook_Recv_Count--;
-		// The count drops before this early return, so a reply without DATA still counts toward
-		// finishing the load.
-		if (item["DATA"] == null) return;
-		Inst.friend_list.Add(item["DATA"]);
+		// A reply without DATA still counts toward finishing the load.
+		if (item["DATA"] != null)
+			Inst.friend_list.Add(item["DATA"]);
 
 		if (IsFacebookLoadDone())
 		{

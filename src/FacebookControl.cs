@@ -45,7 +45,7 @@ public class FacebookControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Loads the player's id, name and friend ids.
+	/// Loads the player's id, name and friend ids, the player's own among them.
 	/// </summary>
 	public static void LoadUserInfo(ResultDelegate resultDelegate)
 	{
@@ -63,6 +63,8 @@ public class FacebookControl : MonoBehaviour
 		names[result.ResultDictionary["id"].ToString()] = result.ResultDictionary["name"].ToString();
 
 		friendIds.Clear();
+		// The player's own id is listed too: the friends tab shows the player among the friends.
+		friendIds.Add(result.ResultDictionary["id"].ToString());
 		object friends;
 		if (result.ResultDictionary.TryGetValue("friends", out friends))
 		{

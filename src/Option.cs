@@ -34,6 +34,8 @@ public class Option : MonoBehaviour {
     }
 
     public void OnClickLobbyButton() {
+        DataControl.IsContinue = false;
+        DataControl.ContinueCount = 0;
         CloseOption();
         SceneControl.MoveMainScene(thisTr.parent);
     }

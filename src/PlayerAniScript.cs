@@ -109,7 +109,7 @@ public class PlayerAniScript : MonoBehaviour {
 	}
 	
 	private void stop_animation() {
-		if (ani_type == AniType.Wait) return;
+		if (ani_type == AniType.Wait || ani_type == AniType.Stop) return;
 		// A damaged dog must not be switched back to Stop when the screen is released.
 		if (ani_type == AniType.Damage) return;
 		

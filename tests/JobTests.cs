@@ -137,6 +137,8 @@ public class JobTests : GameTest
         Engine.Touch = false;
         Engine.Run(0.5f);
         Assert.Equal(y, obstacles.localPosition.y);
+        Engine.Run(2);
+        Assert.StartsWith("dog01_front", Find<PlayerAniScript>().GetComponent<SpriteRenderer>().sprite.name);
 
         Contact.Score();
         Engine.Frame();
@@ -397,7 +399,7 @@ public class JobTests : GameTest
     {
         Server.Players.Add(new StandIn.Player { Uid = 1, Best = 3, FbId = "201", FbName = "Ann", Country = "KR" });
         Server.Players.Add(new StandIn.Player { Uid = 2, Best = 8, FbId = "202", FbName = "Bob", Country = "KR" });
-        FB.FriendIds.AddRange(new[] { "201", "202" });
+        FB.FriendIds.AddRange(new[] { "201", "202", "299" });
         Launch();
         Tap("OnClickRanking");
         Engine.Run(1);
@@ -407,8 +409,8 @@ public class JobTests : GameTest
         Assert.Equal(FB.UserId, Me.FbId);
         Assert.True(DataControl.GetUsableChar((int)CharacterKind.Tongsuri));
         Assert.True(rank.FaceBook_On.activeSelf);
-        Assert.Equal(new[] { "202", "201" }, DataControl.FriendList.Select(f => f["FB_ID"].ToString()));
-        Assert.Equal(2, Me.FriendCount);
+        Assert.Equal(new[] { "202", "201", FB.UserId }, DataControl.FriendList.Select(f => f["FB_ID"].ToString()));
+        Assert.Equal(3, Me.FriendCount);
         Tap("OnClickFriends");
         Engine.Run(0.5f);
         Slot row = rank.Slot_Friends.GetComponentsInChildren<Slot>().First();
@@ -490,6 +492,11 @@ public class JobTests : GameTest
     public void Job20_OptionPausesResumesAndGoesToTheLobby()
     {
         Play();
+        Contact.Score(); Engine.Frame();
+        Contact.Hit("top");
+        Engine.Run(1.1f);
+        Tap("OnClickContinue");
+        Engine.Run(1);
         Tap("OnClickOption");
         Engine.Frame();
         Assert.Equal(0, Time.timeScale);
@@ -504,6 +511,9 @@ public class JobTests : GameTest
         Engine.Run(1);
         Assert.Equal(1, Time.timeScale);
         Assert.Equal("Main", Engine.SceneName);
+        Tap("OnClickStartButton");
+        Engine.Run(1);
+        Assert.Equal("0", Find<Game>().scoreText.text);
     }
 
     [Fact]

@@ -3,6 +3,7 @@ using System.Linq;
 using Facebook.Unity;
 using LitJson;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -286,11 +287,27 @@ public class RuleTests : GameTest
         Contact.Hit("top");
         Engine.Run(2.5f);
         game.Show_Select_Dog_UI();
+        SliderMenu slider = game.m_pSelectDogScript.GetComponentInChildren<SliderMenu>();
+        slider.OnDrag(new PointerEventData { delta = new Vector2(-3 * slider.itemWidth, 0) });
+        slider.OnEndDrag(new PointerEventData());
+        UnityEngine.Purchasing.UnityPurchasing.PayNextPurchase();
+        Tap("OnClickBuyButton");
+        Engine.Run(0.1f);
+        long paidBy = DataControl.GetUID();
+
+        Engine.Reset();
+        PlayerPrefs.DeleteAll();
+        game = Play();
+        Assert.NotEqual(paidBy, DataControl.GetUID());
+        Contact.Hit("top");
+        Engine.Run(2.5f);
+        game.Show_Select_Dog_UI();
+        Assert.False(DataControl.GetUsableChar(3));
         Tap("OnClickRestore");
-        Engine.Frame();
-        Assert.True(Logged("CallbackIapRestoreDogEnd"));
-        Assert.DoesNotContain("log: CallbackIapRestoreDog", Engine.Logs);
+        Engine.Run(0.1f);
+        Assert.True(Logged("CallbackRestoreDog"));
+        Assert.True(DataControl.GetUsableChar(3));
+        Assert.Contains("dog_coca", Me.Bought);
         Assert.Equal(0, Count("Overlay"));
-        Assert.Equal(1, Enumerable.Range(0, 16).Count(DataControl.GetUsableChar));
     }
 }

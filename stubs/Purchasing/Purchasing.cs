@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): no store. It answers unpaid: every purchase
 // fails and a restore restores nothing, unless a test's own call (PayNextPurchase) makes the next
-// purchase paid; prices exist only when a test sets them (SetPrice).
+// purchase paid; a restore replays the non-consumables paid so far. Prices exist only when a test
+// sets them (SetPrice).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,12 +48,12 @@ namespace UnityEngine.Purchasing
 
     public class ConfigurationBuilder
     {
-        internal readonly List<string> ids = new List<string>();
+        internal readonly Dictionary<string, ProductType> ids = new Dictionary<string, ProductType>();
         public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
-        public ConfigurationBuilder AddProduct(string id, ProductType type) { ids.Add(id); return this; }
+        public ConfigurationBuilder AddProduct(string id, ProductType type) { ids[id] = type; return this; }
     }
 
-    public class ProductDefinition { public string id; }
+    public class ProductDefinition { public string id; public ProductType type; }
     public class ProductMetadata { public string localizedPriceString; public decimal localizedPrice; public string isoCurrencyCode = "USD"; }
 
     public class Product
@@ -79,20 +80,22 @@ namespace UnityEngine.Purchasing
     {
         static int paidPurchases;
         static readonly Dictionary<string, string> prices = new Dictionary<string, string>();
+        /// <summary>The receipts of the non-consumables paid so far, by product id: the store's account.</summary>
+        static readonly Dictionary<string, string> owned = new Dictionary<string, string>();
 
         /// <summary>A test's call: the next purchase is paid.</summary>
         public static void PayNextPurchase() { paidPurchases++; }
         /// <summary>A test's call: the store's localized price of a product.</summary>
         public static void SetPrice(string productId, string price) { prices[productId] = price; }
-        public static void ResetStandIn() { paidPurchases = 0; prices.Clear(); }
+        public static void ResetStandIn() { paidPurchases = 0; prices.Clear(); owned.Clear(); }
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             Store store = new Store { listener = listener };
-            foreach (string id in builder.ids)
+            foreach (var id in builder.ids)
             {
-                Product p = new Product { definition = new ProductDefinition { id = id } };
-                prices.TryGetValue(id, out p.metadata.localizedPriceString);
+                Product p = new Product { definition = new ProductDefinition { id = id.Key, type = id.Value } };
+                prices.TryGetValue(id.Key, out p.metadata.localizedPriceString);
                 store.products.all.Add(p);
             }
             listener.OnInitialized(store, store);
@@ -126,14 +129,24 @@ namespace UnityEngine.Purchasing
                 receipt["TransactionID"] = p.transactionID;
                 receipt["Payload"] = payload.ToJson();
                 p.receipt = receipt.ToJson();
+                if (p.definition.type == ProductType.NonConsumable) owned[productId] = p.receipt;
                 Engine.Log("store: purchase of " + productId + " paid");
                 listener.ProcessPurchase(new PurchaseEventArgs(p));
             }
 
             public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
 
-            /// <summary>Nothing was bought in this store, so nothing is restored; the end is reported.</summary>
-            public void RestoreTransactions(Action<bool> callback) { callback(true); }
+            /// <summary>Replays each non-consumable paid so far through ProcessPurchase, then reports the end.</summary>
+            public void RestoreTransactions(Action<bool> callback)
+            {
+                foreach (Product p in products.all.Where(p => owned.ContainsKey(p.definition.id)))
+                {
+                    p.receipt = owned[p.definition.id];
+                    Engine.Log("store: " + p.definition.id + " restored");
+                    listener.ProcessPurchase(new PurchaseEventArgs(p));
+                }
+                callback(true);
+            }
         }
     }
 }

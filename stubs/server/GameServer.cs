@@ -235,9 +235,11 @@ namespace StandIn
                     me.Bought.Add(q["PRODUCTID"].ToString());
                     return r;
                 case "restoredogios.php":
+                    if (q["STORE"].ToString() != "GooglePlay") return Fail("unknown store");
+                    string product = JsonMapper.ToObject(JsonMapper.ToObject(q["PAYLOAD"].ToString())["json"].ToString())["productId"].ToString();
+                    if (!me.Bought.Contains(product)) me.Bought.Add(product);
                     r["DATA"] = new JsonData();
-                    r["DATA"].SetJsonType(JsonType.Array);
-                    foreach (string id in me.Bought) r["DATA"].Add(id);
+                    r["DATA"].Add(product);
                     return r;
                 case "set_char_count.php": me.CharCount = (int)q["DATA"]; return r;
                 case "set_friend_count.php": me.FriendCount = (int)q["DATA"]; return r;
