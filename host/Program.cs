@@ -10,7 +10,8 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        string prefs = "runningdog.prefs", server = null;
+        string prefs = "runningdog.prefs", server = null, serverData = "game-server.json";
+        var serverSettings = new System.Collections.Generic.List<string>();
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             string value = args[i + 1];
@@ -18,13 +19,21 @@ public static class Program
             {
                 case "--prefs": prefs = value; break;
                 case "--server": server = value; break;
+                case "--server-data": serverData = value; break;
+                case "--server-setting": serverSettings.Add(value); break;
                 case "--fb-user": Facebook.Unity.FB.UserId = value.Split(':')[0]; Facebook.Unity.FB.UserName = value.Substring(value.IndexOf(':') + 1); break;
                 case "--fb-friends": Facebook.Unity.FB.FriendIds = value.Split(',').ToList(); break;
                 default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
             }
         }
 
-        StandIn.GameServer own = server == null ? new StandIn.GameServer() : null;
+        StandIn.GameServer own = server == null ? new StandIn.GameServer(0, serverData) : null;
+        if (own != null)
+        {
+            DateTime started = DateTime.UtcNow;
+            own.Clock = () => started.AddSeconds(Time.realtimeSinceStartup);
+            foreach (string s in serverSettings) own.Settings.Set(s.Split('=')[0], s.Substring(s.IndexOf('=') + 1));
+        }
         Environment.SetEnvironmentVariable(WWW.ServerSetting, server ?? own.Url);
         Engine.OnLog += Console.WriteLine;
         Engine.UsePrefsFile(prefs);

@@ -9,10 +9,10 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Each test starts a fresh world: the host's scenes, the stand-ins reset, and the server
-/// stand-in on a loopback port.</summary>
+/// stand-in on a loopback port, on the engine's clock.</summary>
 public abstract class GameTest
 {
-    protected static readonly GameServer Server = new GameServer();
+    protected static readonly GameServer Server = new GameServer { Clock = () => new DateTime(2026, 1, 1).AddSeconds(Time.realtimeSinceStartup) };
 
     protected GameTest()
     {

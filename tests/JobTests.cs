@@ -1,3 +1,5 @@
+using System;
+using StandIn;
 using System.Linq;
 using Facebook.Unity;
 using UnityEngine;
@@ -442,7 +444,9 @@ public class JobTests : GameTest
     [Fact]
     public void Job18_ProgressSurvivesARestart()
     {
-        string file = System.IO.Path.GetTempFileName();
+        string file = System.IO.Path.GetTempFileName(), data = file + ".server";
+        GameServer server = new GameServer(0, data);
+        Environment.SetEnvironmentVariable(WWW.ServerSetting, server.Url);
         Engine.UsePrefsFile(file);
         Launch();
         long uid = DataControl.GetUID();
@@ -451,7 +455,10 @@ public class JobTests : GameTest
         DataControl.SetUsableChar(7, true);
         DataControl.PlayCount = 4;
         foreach (GameObject g in Engine.Live.ToList()) g.SendMessage("OnApplicationQuit");
+        server.Dispose();
 
+        server = new GameServer(0, data);
+        Environment.SetEnvironmentVariable(WWW.ServerSetting, server.Url);
         Engine.Reset();
         PlayerPrefs.DeleteAll();
         Engine.UsePrefsFile(file);
@@ -461,8 +468,11 @@ public class JobTests : GameTest
         Assert.Equal(12, DataControl.Best_Score);
         Assert.True(DataControl.GetUsableChar(7));
         Assert.Equal(4, DataControl.PlayCount);
-        Assert.Single(Server.Requests, "regist.php");
+        Assert.DoesNotContain("regist.php", server.Requests);
+        Assert.NotNull(server.Find(uid));
+        server.Dispose();
         System.IO.File.Delete(file);
+        System.IO.File.Delete(data);
     }
 
     [Fact]

@@ -153,7 +153,7 @@ public class RuleTests : GameTest
         Assert.Equal("1:02:0", Find<BuyPoint>().timeEventText.text.Substring(0, 6));
 
         Server.Settings.TimeEventSeconds = 0;
-        Me.TimeEventDue = System.DateTime.UtcNow;
+        Me.TimeEventDue = Server.Clock();
         DataControl.EventTime = 0;
         Engine.Frame();
         Assert.True(over.timeEventActive.activeSelf);

@@ -1,7 +1,8 @@
 // Stand-in for the game's servers: the ranking server (NetworkControl's *.php paths), the promotion
 // server (promotion.php, clickpromotion.php and the image it names) and the ad service's conversion
-// path (PluginsControl). One small HTTP server on a loopback port keeps the players in memory and
-// computes every answer from what was sent.
+// path (PluginsControl). One small HTTP server on a loopback port keeps the players (in a file when
+// it is given one, read at the start and written when they change) and computes every answer from
+// what was sent, on a clock that the host or a test may set.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +15,8 @@ using LitJson;
 
 namespace StandIn
 {
-    /// <summary>The server's settings, with defaults; null promotion fields leave their key out.</summary>
+    /// <summary>The server's settings, with defaults; null promotion fields leave their key out.
+    /// Set(NAME, VALUE) sets one from its text.</summary>
     public class ServerSettings
     {
         public int GiftEventPoint = 100;
@@ -27,6 +29,13 @@ namespace StandIn
         public int BannerType = 0;
         public int NativeGameOver = 0;
         public string Country = "KR";
+
+        public void Set(string name, string value)
+        {
+            var field = GetType().GetField(name);
+            if (field == null) throw new ArgumentException("no server setting " + name);
+            field.SetValue(this, Convert.ChangeType(value, field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+        }
     }
 
     public class Player
@@ -36,7 +45,7 @@ namespace StandIn
         public int Best, DogIndex, Plays, CharCount, FriendCount, GachaCount, TapjoyPoints;
         public bool GiftClaimed, SpecialClaimed;
         public DateTime TimeEventDue;
-        public readonly List<string> Bought = new List<string>();
+        public List<string> Bought = new List<string>();
     }
 
     public class GameServer : IDisposable
@@ -52,12 +61,23 @@ namespace StandIn
         /// <summary>While set, every game request is answered with RESULT FAIL.</summary>
         public bool Failing;
         public string Url { get; private set; }
+        /// <summary>The server's time; the host and the tests set it to the game's clock.</summary>
+        public Func<DateTime> Clock = () => DateTime.UtcNow;
 
         readonly HttpListener listener = new HttpListener();
+        readonly string dataFile;
+        string saved;
         long nextUid = 10000001;
 
-        public GameServer(int port = 0)
+        public GameServer(int port = 0, string dataFile = null)
         {
+            this.dataFile = dataFile;
+            if (dataFile != null && File.Exists(dataFile))
+            {
+                saved = File.ReadAllText(dataFile);
+                Players.AddRange(JsonMapper.ToObject<List<Player>>(saved));
+                nextUid = Players.Select(p => p.Uid + 1).DefaultIfEmpty(nextUid).Max();
+            }
             if (port == 0)
             {
                 TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -120,6 +140,7 @@ namespace StandIn
                 string name = path.Substring(path.LastIndexOf('/') + 1);
                 Requests.Add(name);
                 reply = Handle(name, Decode(body));
+                if (dataFile != null && JsonMapper.ToJson(Players) != saved) File.WriteAllText(dataFile, saved = JsonMapper.ToJson(Players));
             }
             Write(ctx, 200, "application/json", Encoding.UTF8.GetBytes(reply.ToJson()));
         }
@@ -168,7 +189,7 @@ namespace StandIn
             switch (name)
             {
                 case "regist.php":
-                    Players.Add(new Player { Uid = nextUid, Country = Settings.Country, TimeEventDue = DateTime.UtcNow.AddSeconds(Settings.TimeEventSeconds) });
+                    Players.Add(new Player { Uid = nextUid, Country = Settings.Country, TimeEventDue = Clock().AddSeconds(Settings.TimeEventSeconds) });
                     r["UID"] = nextUid++;
                     return r;
                 case "get_ad_type.php":
@@ -260,7 +281,7 @@ namespace StandIn
                 case "set_time_event.php":
                     if (SecondsLeft(me) == 0)
                     {
-                        me.TimeEventDue = DateTime.UtcNow.AddSeconds(Settings.TimeEventSeconds);
+                        me.TimeEventDue = Clock().AddSeconds(Settings.TimeEventSeconds);
                         r["EVENT_POINT"] = Settings.TimeEventPoint;
                     }
                     r["EVENT_SECOND"] = SecondsLeft(me);
@@ -269,7 +290,7 @@ namespace StandIn
             return Fail("unknown path " + name);
         }
 
-        static int SecondsLeft(Player p) { return Math.Max(0, (int)Math.Ceiling((p.TimeEventDue - DateTime.UtcNow).TotalSeconds)); }
+        int SecondsLeft(Player p) { return Math.Max(0, (int)Math.Ceiling((p.TimeEventDue - Clock()).TotalSeconds)); }
 
         static List<Player> Ranked(IEnumerable<Player> players) { return players.OrderByDescending(p => p.Best).ThenBy(p => p.Uid).ToList(); }
 
