@@ -1,6 +1,7 @@
-// The host's stand-in for 2D physics: it delivers the contacts that the player's commands name,
-// through SendMessage as Unity's physics does.
+// The host's stand-in for 2D physics: it delivers the contacts that the player's commands name, and
+// the Destroyer's trigger contacts, through SendMessage as Unity's physics does.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -31,5 +32,18 @@ public static class Contact
         if (detect == null || obstacle == null) return "hit: nothing to touch";
         detect.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = obstacle });
         return "hit: " + obstacle.name + " from the " + side;
+    }
+}
+
+/// <summary>A trigger across the bottom of the field: each object with a Collider2D that moves below
+/// it enters it once.</summary>
+public class BelowTrigger : MonoBehaviour
+{
+    readonly HashSet<GameObject> below = new HashSet<GameObject>();
+
+    void Update()
+    {
+        foreach (GameObject g in Engine.Live.Where(o => o.activeInHierarchy && o != gameObject && o.GetComponent<Collider2D>() != null && o.transform.position.y < transform.position.y).ToList())
+            if (below.Add(g)) SendMessage("OnTriggerEnter2D", g.GetComponent<Collider2D>());
     }
 }

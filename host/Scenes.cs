@@ -54,8 +54,8 @@ public static class Scenes
 
     static void Prefabs()
     {
-        Engine.AddAsset("Prefabs/Etc/FadeIn", () => Obj("FadeIn"));
-        Engine.AddAsset("Prefabs/Etc/FadeOut", () => Obj("FadeOut"));
+        Engine.AddAsset("Prefabs/Etc/FadeIn", () => { Image i = Add<Image>("FadeIn", null); i.color = new Color(0, 0, 0, 1); return i.gameObject; });
+        Engine.AddAsset("Prefabs/Etc/FadeOut", () => { Image i = Add<Image>("FadeOut", null); i.color = new Color(0, 0, 0, 1); return i.gameObject; });
         Engine.AddAsset("Prefabs/Etc/Overlay", () => { GameObject g = Obj("Overlay"); g.AddComponent<Animator>().enabled = false; return g; });
         Engine.AddAsset("Prefabs/Etc/NetworkLib", () => { GameObject g = Obj("NetworkLib"); g.AddComponent<NetworkLib>(); return g; });
         Engine.AddAsset("Prefabs/Etc/NativeAd", () => { GameObject g = Obj("NativeAd"); Label("AdText", g.transform, "native ad"); return g; });
@@ -63,8 +63,9 @@ public static class Scenes
         {
             GameObject g = Obj("JalterenGameAds");
             JalterenGameAds ads = g.AddComponent<JalterenGameAds>();
-            ads.gameAdsButton = Add<Button>("AdsButton", g.transform);
+            ads.gameAdsButton = Add<SoundButton>("AdsButton", g.transform);
             ads.gameAdsButton.interactable = false;
+            ads.gameAdsButton.onClick.AddListener(ads.OnClickAds);
             ads.gameAdsImage = Add<Image>("AdsImage", g.transform);
             return g;
         });
@@ -109,7 +110,7 @@ public static class Scenes
         Logo logo = g.AddComponent<Logo>();
         logo.ui = Obj("UI", g.transform);
         logo.field = Obj("Field", g.transform);
-        Label("logoText", logo.ui.transform, "RUNNING DOG");
+        Label("logoText", logo.ui.transform, "THE GAME");
     }
 
     static void MainScene()
@@ -121,7 +122,7 @@ public static class Scenes
         main.field = Obj("Field", g.transform);
         main.bgTr = Obj("Bg", main.field.transform).transform;
         main.soundButtonImage = Add<Image>("SoundButton", main.ui.transform);
-        main.androidRecommend = "com.example.runningdog";
+        main.androidRecommend = "com.example.game";
         main.iosRecommend = "000000000";
         main.androidLeaderBoard = "YOUR_ANDROID_LEADERBOARD";
         main.iosLeaderBoard = "YOUR_IOS_LEADERBOARD";
@@ -132,7 +133,7 @@ public static class Scenes
         Label("maintenanceText", main.MaintenanceUI.transform, "MAINTENANCE");
         main.DisableUI = Obj("DisableUI", main.ui.transform, false);
         Label("disableText", main.DisableUI.transform, "DISABLED");
-        Label("title", main.ui.transform, "RUNNING DOG");
+        Label("title", main.ui.transform, "THE GAME");
     }
 
     static GameObject Obstacle(string path, int kind)
@@ -182,11 +183,14 @@ public static class Scenes
         GameObject obstacles = game.SpawnObstacle = Obj("Obstacles");
         ScrollScript scroll = Add<ScrollScript>("Scroll", null);
         scroll.BG = bg; scroll.Obstacle = obstacles; scroll.Line = line;
-        Add<DestroyScript>("Destroyer", null).transform.localPosition = new Vector3(0, -8, 0);
+        GameObject destroyer = Obj("Destroyer");
+        destroyer.AddComponent<DestroyScript>();
+        destroyer.AddComponent<BelowTrigger>();
+        destroyer.transform.localPosition = new Vector3(0, -8, 0);
 
         SpawnScript spawn = game.p_SpawnScript = Add<SpawnScript>("Spawn", null);
         spawn.SpawnObstacle = obstacles;
-        spawn.Best_Line_Pre = Engine.AddAsset("Game/BestLine", () => Obj("BestLine"));
+        spawn.Best_Line_Pre = Engine.AddAsset("Game/BestLine", () => { GameObject l = Obj("BestLine"); l.AddComponent<Collider2D>(); l.AddComponent<SpriteRenderer>().sprite = new Sprite { name = "best_line", texture = new Texture2D(1, 1) }; return l; });
         spawn.FB_Slot_Pre = Engine.AddAsset("Game/FBSlot", () =>
         {
             GameObject s = Obj("FBSlot");
@@ -225,7 +229,8 @@ public static class Scenes
         cont.numberText = Label("numberText", cont.transform);
         cont.pointText = Label("continuePointText", cont.transform);
         cont.gauge = Add<Image>("gauge", cont.transform);
-        cont.continueButton = Add<Button>("continueButton", cont.transform);
+        cont.continueButton = Add<SoundButton>("continueButton", cont.transform);
+        cont.continueButton.onClick.AddListener(cont.OnClickContinue);
         cont.continueButton.gameObject.AddComponent<Image>();
         cont.moveShop = Obj("moveShop", cont.transform, false);
 
@@ -263,7 +268,8 @@ public static class Scenes
         select.AppRateButton = Obj("AppRateButton", select.transform);
         select.FbLikeButton = Obj("FbLikeButton", select.transform);
         select.pickNewDog = Obj("pickNewDog", select.transform);
-        select.pickNewDogButton = Add<Button>("pickNewDogButton", select.pickNewDog.transform);
+        select.pickNewDogButton = Add<SoundButton>("pickNewDogButton", select.pickNewDog.transform);
+        select.pickNewDogButton.onClick.AddListener(game.GetDog);
         select.pickNewDogAnimator = select.pickNewDogButton.gameObject.AddComponent<Animator>();
         SliderMenu slider = Add<SliderMenu>("Slider", select.transform);
         slider.content = Obj("Buttons", slider.transform).transform;
@@ -283,9 +289,9 @@ public static class Scenes
         best.Score_Arrow = Obj("Score_Arrow", best.transform, false);
 
         game.ServiceUI = Obj("ServiceUI", uiTr, false);
-        Add<OptionButton>("OptionButton", uiTr).popup = Engine.AddAsset("Game/Option", () => { GameObject o = Obj("Option"); o.AddComponent<Option>(); Label("optionText", o.transform, "OPTION"); return o; });
-        Obj("HeightUI", uiTr).AddComponent<ChangeUIHeight>();
-        game.androidRecommend = "com.example.runningdog";
+        ChangeUIHeight heightUI = Add<ChangeUIHeight>("HeightUI", uiTr);
+        Add<Image>("OptionButton", heightUI.transform).gameObject.AddComponent<OptionButton>().popup = Engine.AddAsset("Game/Option", () => { GameObject o = Obj("Option"); o.AddComponent<Option>(); Label("optionText", o.transform, "OPTION"); return o; });
+        game.androidRecommend = "com.example.game";
         game.iosRecommend = "000000000";
     }
 

@@ -86,7 +86,7 @@ public class JobTests : GameTest
         Tap("OnClickRecommend");
         Tap("OnClickLike");
         Tap("OnClickMoreApps");
-        Assert.Equal(new[] { "market://details?id=com.example.runningdog", "https://www.facebook.com/profile.php?id=000000000000000", "http://moreapps.example/moreapps.php?OS=0" }, Application.OpenedUrls);
+        Assert.Equal(new[] { "market://details?id=com.example.game", "https://www.facebook.com/profile.php?id=000000000000000", "http://moreapps.example/moreapps.php?OS=0" }, Application.OpenedUrls);
         Assert.True(DataControl.GetUsableChar(3));
         Assert.True(DataControl.GetUsableChar(4));
 
@@ -557,14 +557,16 @@ public class JobTests : GameTest
         Engine.Run(0.6f);
         Assert.Equal(0, Count("ScoreParticle"));
 
-        GameObject button = new GameObject("SoundButton");
-        button.AddComponent<SoundButton>().OnPointerClick(new PointerEventData());
-        Assert.True(Logged("play click"));
-
         GameObject error = PrefabControl.MakeConnectionError(null);
         Engine.Frame();
         error.GetComponent<ConnectionError>().OnClickOk();
         Engine.Frame();
         Assert.False(error);
+
+        Contact.Hit("top");
+        Engine.Run(1.1f);
+        Assert.Equal("click continueButton: SoundButton", Program.Click("continueButton"));
+        Assert.True(Logged("play click"));
+        Assert.Equal(1, DataControl.ContinueCount);
     }
 }

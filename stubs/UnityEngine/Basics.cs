@@ -135,6 +135,6 @@ namespace UnityEngine
         {
             return Engine.assets.Where(p => p.Key.StartsWith(folder)).Select(p => p.Value).ToArray();
         }
-        public static void UnloadUnusedAssets() { }
+        public static void UnloadUnusedAssets() { Engine.Log("unused assets unloaded"); }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine, UnityEngine.UI, UnityEngine.EventSystems,
+// Stand-in for Unity (UnityEngine, UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events,
 // UnityEngine.SceneManagement): sprites, sound, 2D physics hooks, camera, UI widgets, scene loading
 // and the Android bridge. Nothing is drawn or simulated; what plays or is pushed is logged.
 using System;
@@ -105,6 +105,16 @@ namespace UnityEngine.EventSystems
     public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
 }
 
+namespace UnityEngine.Events
+{
+    public class UnityEvent
+    {
+        event Action calls;
+        public void AddListener(Action call) { calls += call; }
+        public void Invoke() { if (calls != null) calls(); }
+    }
+}
+
 namespace UnityEngine.UI
 {
     using UnityEngine.EventSystems;
@@ -129,7 +139,8 @@ namespace UnityEngine.UI
     public class Button : MonoBehaviour, IPointerClickHandler
     {
         public bool interactable = true;
-        public virtual void OnPointerClick(PointerEventData eventData) { }
+        public UnityEngine.Events.UnityEvent onClick = new UnityEngine.Events.UnityEvent();
+        public virtual void OnPointerClick(PointerEventData eventData) { if (interactable) onClick.Invoke(); }
     }
 
     public class ScrollRect : MonoBehaviour

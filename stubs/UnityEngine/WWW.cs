@@ -18,6 +18,7 @@ namespace UnityEngine
         public string text { get; private set; }
         public string error { get; private set; }
         public bool isDone { get; private set; }
+        bool binary;
 
         public WWW(string url) : this(url, null) { }
 
@@ -40,6 +41,8 @@ namespace UnityEngine
                 {
                     response.Content.ReadAsStream().CopyTo(body);
                     bytes = body.ToArray();
+                    string type = response.Content.Headers.ContentType?.MediaType ?? "text/plain";
+                    binary = !type.StartsWith("text/") && !type.EndsWith("json");
                     if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
@@ -49,7 +52,7 @@ namespace UnityEngine
             }
             text = Encoding.UTF8.GetString(bytes);
             isDone = true;
-            string answer = error ?? text;
+            string answer = error ?? (binary ? bytes.Length + " bytes" : text);
             Engine.Log("  answer: " + (answer.Length > 160 ? answer.Substring(0, 160) + "..." : answer));
         }
 
