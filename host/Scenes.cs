@@ -54,8 +54,8 @@ public static class Scenes
 
     static void Prefabs()
     {
-        Engine.AddAsset("Prefabs/Etc/FadeIn", () => { Image i = Add<Image>("FadeIn", null); i.color = new Color(0, 0, 0, 1); return i.gameObject; });
-        Engine.AddAsset("Prefabs/Etc/FadeOut", () => { Image i = Add<Image>("FadeOut", null); i.color = new Color(0, 0, 0, 1); return i.gameObject; });
+        foreach (string fade in new[] { "FadeIn", "FadeOut" })
+            Engine.AddAsset("Prefabs/Etc/" + fade, () => { Image i = Add<Image>(fade, null); i.color = new Color(0, 0, 0, 1); return i.gameObject; });
         Engine.AddAsset("Prefabs/Etc/Overlay", () => { GameObject g = Obj("Overlay"); g.AddComponent<Animator>().enabled = false; return g; });
         Engine.AddAsset("Prefabs/Etc/NetworkLib", () => { GameObject g = Obj("NetworkLib"); g.AddComponent<NetworkLib>(); return g; });
         Engine.AddAsset("Prefabs/Etc/NativeAd", () => { GameObject g = Obj("NativeAd"); Label("AdText", g.transform, "native ad"); return g; });
