@@ -43,7 +43,7 @@ public class BelowTrigger : MonoBehaviour
 
     void Update()
     {
-        foreach (GameObject g in Engine.Live.Where(o => o.activeInHierarchy && o != gameObject && o.GetComponent<Collider2D>() != null && o.transform.position.y < transform.position.y).ToList())
-            if (below.Add(g)) SendMessage("OnTriggerEnter2D", g.GetComponent<Collider2D>());
+        foreach (Collider2D c in Engine.Live.Where(o => o.activeInHierarchy && o != gameObject).Select(o => o.GetComponent<Collider2D>()).Where(c => c != null && c.transform.position.y < transform.position.y).ToList())
+            if (below.Add(c.gameObject)) SendMessage("OnTriggerEnter2D", c);
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine
         public string text { get; private set; }
         public string error { get; private set; }
         public bool isDone { get; private set; }
-        bool binary;
 
         public WWW(string url) : this(url, null) { }
 
@@ -26,6 +25,7 @@ namespace UnityEngine
         {
             string target = Environment.GetEnvironmentVariable(ServerSetting);
             Engine.Log((postData == null ? "GET " : "POST ") + url);
+            bool binary = false;
             try
             {
                 if (string.IsNullOrEmpty(target)) throw new InvalidOperationException(ServerSetting + " is not set");

@@ -140,7 +140,11 @@ namespace StandIn
                 string name = path.Substring(path.LastIndexOf('/') + 1);
                 Requests.Add(name);
                 reply = Handle(name, Decode(body));
-                if (dataFile != null && JsonMapper.ToJson(Players) != saved) File.WriteAllText(dataFile, saved = JsonMapper.ToJson(Players));
+                if (dataFile != null)
+                {
+                    string players = JsonMapper.ToJson(Players);
+                    if (players != saved) File.WriteAllText(dataFile, saved = players);
+                }
             }
             Write(ctx, 200, "application/json", Encoding.UTF8.GetBytes(reply.ToJson()));
         }
