@@ -140,28 +140,32 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void EventTime_IsShownAsHoursMinutesSecondsAndClaimedAtZero()
+    public void EventTime_IsClaimedAtTheCountdownsZeroAndShownAsHoursMinutesSeconds()
     {
+        Server.Settings.TimeEventSeconds = 10;
         Game game = Play();
         Contact.Hit("top");
-        DataControl.EventTime = 3725;
         Engine.Run(2.5f);
         GameOver over = game.GameOverUI.GetComponent<GameOver>();
+        while (DataControl.EventTime > 0) Engine.Frame();
+        Server.Settings.TimeEventSeconds = 3;
+        Engine.Run(0.5f);
+        Assert.True(over.timeEventActive.activeSelf);
+        Tap("OnClickTime");
+        Engine.Run(0.1f);
+        Assert.Equal(250, DataControl.Point);
+        // The countdown restarted half a tick off the game's own second: its zero comes early.
+        while (DataControl.EventTime > 0) Engine.Frame();
+        Server.Settings.TimeEventSeconds = 3725;
+        Tap("OnClickTime");
+        Engine.Run(0.1f);
+        Assert.Equal(300, DataControl.Point);
+        Assert.InRange(DataControl.EventTime, 3720, 3725);
+
         Assert.Equal("1:02:0", over.timeEventInactiveTimeText.text.Substring(0, 6));
         game.MakeBuyPoint();
         Engine.Frame();
         Assert.Equal("1:02:0", Find<BuyPoint>().timeEventText.text.Substring(0, 6));
-
-        Server.Settings.TimeEventSeconds = 0;
-        Me.TimeEventDue = Server.Clock();
-        DataControl.EventTime = 0;
-        Engine.Frame();
-        Assert.True(over.timeEventActive.activeSelf);
-        Server.Settings.TimeEventSeconds = 3725;
-        Tap("OnClickTime");
-        Engine.Run(0.1f);
-        Assert.Equal(250, DataControl.Point);
-        Assert.InRange(DataControl.EventTime, 3720, 3725);
     }
 
     [Fact]

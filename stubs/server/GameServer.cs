@@ -283,7 +283,9 @@ namespace StandIn
                     if (!me.SpecialClaimed && Settings.SpecialEventPoint > 0) { me.SpecialClaimed = true; r["EVENT_POINT"] = Settings.SpecialEventPoint; }
                     return r;
                 case "set_time_event.php":
-                    if (SecondsLeft(me) == 0)
+                    // The game counts down on its own one-second tick, so it may send its claim at
+                    // its zero up to a second before this clock gets there.
+                    if (SecondsLeft(me) <= 1)
                     {
                         me.TimeEventDue = Clock().AddSeconds(Settings.TimeEventSeconds);
                         r["EVENT_POINT"] = Settings.TimeEventPoint;
