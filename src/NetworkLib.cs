@@ -51,8 +51,9 @@ public class NetworkLib : MonoBehaviour {
             yield return www;
 
             if (!isTimeOut && www.error == null) {
-                JsonData item = LitJson.JsonMapper.ToObject(www.text);
-                if (item["RESULT"].ToString() == "SUCCESS") {
+                JsonData item = null;
+                try { item = LitJson.JsonMapper.ToObject(www.text); } catch (LitJson.JsonException) { }
+                if (item != null && item.IsObject && item.Keys.Contains("RESULT") && item["RESULT"].ToString() == "SUCCESS") {
                     ExcuteResultDelegateJsonData(item);
                     yield break;
                 }

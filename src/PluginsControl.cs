@@ -16,8 +16,6 @@ public class PluginsControl : MonoBehaviour {
     private bool isSendAdWords = false;
     private bool isTrackingEnabled = false;
 
-    ResultDelegate resultDelegate = null;
-
     private static PluginsControl inst = null;
     private static System.Object lockObj = new System.Object();
 
@@ -118,7 +116,6 @@ public class PluginsControl : MonoBehaviour {
     }
 
     IEnumerator SendApi(string path, ResultDelegate _resultDelegate = null) {
-        resultDelegate = _resultDelegate;
         Debug.Log(path);
 
         WWW www = new WWW(path);
@@ -131,8 +128,8 @@ public class PluginsControl : MonoBehaviour {
             result = true;
         }
 
-        if (resultDelegate != null) {
-            resultDelegate(result);
+        if (_resultDelegate != null) {
+            _resultDelegate(result);
         }
 
         www.Dispose();

@@ -11,7 +11,8 @@ public class TapjoyControl : MonoBehaviour
     private static System.Object lockObj = new System.Object();
 
     /// <summary>
-    /// One pending callback per kind; a new call replaces the previous one.
+    /// One pending callback per kind; a new call replaces the previous one, except a balance check
+    /// made while another is in flight.
     /// </summary>
     private ResultDelegate resultDelegate;
     private ResultDelegateBool resultDelegateBool;
@@ -106,11 +107,17 @@ public class TapjoyControl : MonoBehaviour
 
     private void GetCurrencyBalance(ResultDelegateInt _resultDelegate = null)
     {
+        // isCheckCurrency blocks a second balance check while one is in flight; overlapping calls
+        // get 0 straight away and leave the pending callback in place.
+        if (isCheckCurrency)
+        {
+            if (_resultDelegate != null) _resultDelegate(0);
+            return;
+        }
+
         isGetPoint = true;
         resultDelegateInt = _resultDelegate;
 
-        // isCheckCurrency blocks a second balance check while one is in flight; overlapping calls
-        // get 0 straight away.
         if (!isCheckCurrency && Tapjoy.IsConnected)
         {
             isCheckCurrency = true;
@@ -134,7 +141,7 @@ public class TapjoyControl : MonoBehaviour
         }
         else
         {
-            ExcuteResultDelegateInt(0);
+            EndGetCurrency(0);
         }
     }
 
@@ -162,6 +169,9 @@ public class TapjoyControl : MonoBehaviour
     void HandlePlacementRequestSuccess(TJPlacement placement)
     {
         Debug.Log("HandlePlacementRequestSuccess : " + placement.GetName());
+
+        // Without offer content no content-ready event follows, so the request ends here.
+        if (!placement.IsContentAvailable()) ExcuteResultDelegate();
     }
     void HandlePlacementRequestFailure(TJPlacement placement, string error)
     {

@@ -330,12 +330,16 @@ public class JobTests : GameTest
     public void Job14_PointShop()
     {
         UnityEngine.Purchasing.UnityPurchasing.SetPrice(Scenes.PointProducts[1], "4.900 KRW");
+        // The connection drops between the launch's balance reply and its spend: the shop still collects.
+        bool dropped = false;
+        TapjoyUnity.Tapjoy.OnGetCurrencyBalanceResponse += (name, balance) => { if (!dropped) TapjoyUnity.Tapjoy.DropConnection(); dropped = true; };
+        TapjoyUnity.Tapjoy.Earn(15);
         Game game = Play();
+        Assert.Equal(200, DataControl.Point);
         Contact.Hit("top");
         Engine.Run(2.5f);
-        TapjoyUnity.Tapjoy.Earn(15);
         game.MakeBuyPoint();
-        Engine.Frame();
+        Engine.Run(0.1f);
         BuyPoint shop = Find<BuyPoint>();
         Assert.Equal(215, DataControl.Point);
         Assert.Equal(new[] { "$1.99", "4.900 KRW", "$9.99", "$29.99" }, shop.buyButtonText.Select(t => t.text));
@@ -353,6 +357,13 @@ public class JobTests : GameTest
         Engine.Run(0.1f);
         Assert.Contains(Engine.Live, g => g.name == "noticeText" && g.GetComponent<Text>().text == "EVENT BONUS HAS EXPIRED");
 
+        TapjoyUnity.TJPlacement.HasOffers = false;
+        int overlays = Count("Overlay");
+        Tap("OnClickTapjoy");
+        Engine.Run(0.1f);
+        Assert.False(TapjoyControl.IsShow());
+        Assert.Equal(overlays, Count("Overlay"));
+        TapjoyUnity.TJPlacement.HasOffers = true;
         Tap("OnClickTapjoy");
         Engine.Run(0.1f);
         Assert.True(Logged("tapjoy offerwall shown"));

@@ -245,6 +245,19 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void Tapjoy_ABalanceCheckWhileOneIsInFlightGetsZeroAndTheFirstCallerTheBalance()
+    {
+        Launch();
+        TapjoyUnity.Tapjoy.Earn(40);
+        List<int> first = new List<int>(), second = new List<int>();
+        TapjoyControl.GetPoint(first.Add);
+        TapjoyControl.GetPoint(second.Add);
+        Engine.Frame();
+        Assert.Equal(new[] { 40 }, first);
+        Assert.Equal(new[] { 0 }, second);
+    }
+
+    [Fact]
     public void GetDog_DrawsNeverGiveTheSocialDogsAndNeedPoints()
     {
         Game game = Play();

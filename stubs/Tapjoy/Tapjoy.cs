@@ -1,6 +1,7 @@
 // Stand-in for the Tapjoy SDK (TapjoyUnity): no offerwall or account. It connects by itself on the
 // frame after the game first listens for the connection, as the SDK's auto-connect does. The
-// currency balance starts at 0 and only a test's Earn adds to it; spending takes from it.
+// currency balance starts at 0 and only a test's Earn adds to it; spending takes from it. The balance
+// is answered on the next frame, as a reply from the network would be.
 using System;
 using UnityEngine;
 
@@ -43,6 +44,13 @@ namespace TapjoyUnity
             if (OnEarnedCurrency != null) OnEarnedCurrency("points", amount);
         }
 
+        /// <summary>A test's call: the connection drops and is back on the next frame.</summary>
+        public static void DropConnection()
+        {
+            IsConnected = false;
+            Engine.NextFrame(() => IsConnected = true);
+        }
+
         /// <summary>A test's call: forget the connection, the balance and every listener.</summary>
         public static void ResetStandIn()
         {
@@ -55,7 +63,7 @@ namespace TapjoyUnity
 
         public static void GetCurrencyBalance()
         {
-            if (OnGetCurrencyBalanceResponse != null) OnGetCurrencyBalanceResponse("points", balance);
+            Engine.NextFrame(() => { if (OnGetCurrencyBalanceResponse != null) OnGetCurrencyBalanceResponse("points", balance); });
         }
 
         public static void SpendCurrency(int amount)
@@ -84,6 +92,9 @@ namespace TapjoyUnity
         public static event Action<TJPlacement> OnContentShow;
         public static event Action<TJPlacement> OnContentDismiss;
 
+        /// <summary>A test's call: whether the offerwall has content to show.</summary>
+        public static bool HasOffers = true;
+
         readonly string placementName;
         bool ready;
 
@@ -92,17 +103,19 @@ namespace TapjoyUnity
         internal static void ResetStandIn()
         {
             OnRequestSuccess = null; OnRequestFailure = null; OnContentReady = null; OnContentShow = null; OnContentDismiss = null;
+            HasOffers = true;
         }
 
         public static TJPlacement CreatePlacement(string name) { return new TJPlacement(name); }
         public string GetName() { return placementName; }
         public bool IsContentReady() { return ready; }
+        public bool IsContentAvailable() { return ready; }
 
         public void RequestContent()
         {
-            ready = true;
+            ready = HasOffers;
             if (OnRequestSuccess != null) OnRequestSuccess(this);
-            if (OnContentReady != null) OnContentReady(this);
+            if (ready && OnContentReady != null) OnContentReady(this);
         }
 
         /// <summary>Shows the offerwall, which the player closes on the next frame.</summary>
