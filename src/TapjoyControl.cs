@@ -118,7 +118,7 @@ public class TapjoyControl : MonoBehaviour
         isGetPoint = true;
         resultDelegateInt = _resultDelegate;
 
-        if (!isCheckCurrency && Tapjoy.IsConnected)
+        if (Tapjoy.IsConnected)
         {
             isCheckCurrency = true;
             Tapjoy.GetCurrencyBalance();
