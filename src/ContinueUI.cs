@@ -31,7 +31,7 @@ public class ContinueUI : MonoBehaviour {
             numberText.text = curNumber.ToString();
             builder.AppendFormat("{0} / {1}", point, needPoint);
             pointText.text = builder.ToString();
-            gauge.fillAmount = (float)point / (float)needPoint;
+            gauge.fillAmount = (float)point / needPoint;
             PlaySoundCounting();
         }
         

@@ -29,7 +29,7 @@ public class CountrySlot : MonoBehaviour {
             clone.transform.localScale = new Vector3(1, 1, 1);
             // Rows are 46 units apart going down from the container's top: row 0 sits at y 0, row
             // 3 at y -138. This spacing must match the height set below.
-            cloneTr.localPosition = new Vector3(0, 0 + (int)(-46 * i), clone.transform.localPosition.z);
+            cloneTr.localPosition = new Vector3(0, -46 * i, clone.transform.localPosition.z);
             Slot_List[i] = clone.GetComponent<Slot>();
         }
         // Content height covers every row, so 10 rows give 460, letting the scroll view reach the

@@ -37,7 +37,7 @@ public class FriendsSlot : MonoBehaviour {
 		for(int i = 0 ; i < i_count ; i++)
 		{
 			int temp = i + 1;
-			GameObject SlotCopy = Instantiate(Slot) as GameObject;
+			GameObject SlotCopy = Instantiate(Slot);
 			Transform CopyTransform = SlotCopy.transform;
 			SlotCopy.name = "Slot_"+i.ToString();
 			CopyTransform.SetParent(FriendsTransform);

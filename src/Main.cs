@@ -163,7 +163,7 @@ public class Main : MonoBehaviour {
 			script.urlLink = url;	
 			script.clickGameId = clickGameId;
 			// The sprite covers the whole downloaded texture, pivoted at its center.
-			script.gameAdsImage.sprite = Sprite.Create( texture,  new Rect(0F, 0F, (float)texture.width, (float)texture.height), new Vector2( 0.5f, 0.5f ) );
+			script.gameAdsImage.sprite = Sprite.Create( texture,  new Rect(0F, 0F, texture.width, texture.height), new Vector2( 0.5f, 0.5f ) );
 			script.resultDelegate = ResultJalterenGameAds;
 		}
 	}

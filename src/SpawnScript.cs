@@ -105,7 +105,7 @@ public class SpawnScript : MonoBehaviour {
 			newPos = new Vector3 (preObject.transform.position.x, preObject.transform.position.y + 6.4f, preObject.transform.position.z);
 		}
 
-		GameObject obstacle = (GameObject)Instantiate(p_ObstacleListScript[iLevel].obj[iIndex], newPos, Quaternion.identity) as GameObject;
+		GameObject obstacle = (GameObject)Instantiate(p_ObstacleListScript[iLevel].obj[iIndex], newPos, Quaternion.identity);
 		obstacle.transform.parent = SpawnObstacle.transform;
 
 
@@ -118,7 +118,7 @@ public class SpawnScript : MonoBehaviour {
 
 		// A friend marker is placed on the obstacle whose spawn count equals a friend's score.
 		if(FacebookControl.IsLoggedIn() && DataControl.FriendData_GetCount( m_iSpawnCount ) > 0 ) {
-			GameObject goFBSlot = GameObject.Instantiate( FB_Slot_Pre ) as GameObject;
+			GameObject goFBSlot = GameObject.Instantiate( FB_Slot_Pre );
 			goFBSlot.transform.parent = obstacle.transform;
 			goFBSlot.transform.localPosition = deco_Check.transform.localPosition;
 			goFBSlot.GetComponent<FBSlotScript>().SetScore( m_iSpawnCount );
@@ -138,7 +138,7 @@ public class SpawnScript : MonoBehaviour {
 		// score.
 		if( m_iSpawnCount == DataControl.Best_Score )
 		{
-			GameObject gLine = (GameObject)GameObject.Instantiate( Best_Line_Pre );
+			GameObject gLine = GameObject.Instantiate( Best_Line_Pre );
 			gLine.transform.SetParent( SpawnObstacle.transform );
 			gLine.transform.position = pos;
 		}
