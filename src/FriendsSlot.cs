@@ -36,7 +36,7 @@ public class FriendsSlot : MonoBehaviour {
 
 		for(int i = 0 ; i < i_count ; i++)
 		{
-			int temp = i + 1;
+			int i_rank = i + 1;
 			GameObject SlotCopy = Instantiate(Slot);
 			Transform CopyTransform = SlotCopy.transform;
 			SlotCopy.name = "Slot_"+i.ToString();
@@ -50,11 +50,11 @@ public class FriendsSlot : MonoBehaviour {
 			CopyTransform.localPosition = new Vector3( 0, (f_Base_y + (-i_dis*i)), SlotCopy.transform.localPosition.z);
 
 
-			bool b_it = false;
+			bool b_you = false;
 			if(DataControl.FriendList[i]["FB_ID"].ToString() == FacebookControl.GetUserId ())
-			b_it = true;
+			b_you = true;
 
-			SlotCopy.GetComponent<Slot>().SlotSetting(temp, b_it, DataControl.FriendList[i] );
+			SlotCopy.GetComponent<Slot>().SlotSetting(i_rank, b_you, DataControl.FriendList[i] );
 		}
 
 

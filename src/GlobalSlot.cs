@@ -79,19 +79,19 @@ public class GlobalSlot : MonoBehaviour {
 
 		// MY_GLOBAL_RANK arrives as text. The row whose 1-based position equals it is marked as
 		// the player's own.
-		int You = System.Convert.ToInt32( DataControl.RankData["MY_GLOBAL_RANK"].ToString() );
-		GlobalMyInfo_Slot.SlotSetting( You, true, DataControl.RankData["MY_DATA"] );
+		int MyGlobalRank = System.Convert.ToInt32( DataControl.RankData["MY_GLOBAL_RANK"].ToString() );
+		GlobalMyInfo_Slot.SlotSetting( MyGlobalRank, true, DataControl.RankData["MY_DATA"] );
 
 		JsonData RankList = DataControl.RankData["GLOBAL_RANK"];
 		int i_count = RankList.Count;
 
 		for(int i = 0 ; i < i_count ; i++)
 		{
-			int temp = i+1;
-			bool b_it = (You == temp);
+			int i_rank = i+1;
+			bool b_you = (MyGlobalRank == i_rank);
 			// Slot_List was sized from GLOBAL_RANK when the rows were made, so GLOBAL_RANK must
 			// not be longer now.
-			Slot_List[i].SlotSetting(temp, b_it, RankList[i]);
+			Slot_List[i].SlotSetting(i_rank, b_you, RankList[i]);
 		}
 	}
 }
