@@ -388,7 +388,7 @@ public class Game : MonoBehaviour
     {
         if (result)
         {
-            DataControl.SetUsableChar(2, true);
+            DataControl.SetUsableChar((int)CharacterKind.Tongsuri, true);
             m_pSelectDogScript.Update_Select_Dog(false);
         }
 
